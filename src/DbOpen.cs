@@ -1,0 +1,48 @@
+using System;
+using System.Data;
+
+namespace dradelor.Database
+{
+	public class DbOpen : IDisposable
+	{
+		IDbConnection _connection;
+		private bool _wasOpened=false;
+		private bool _disposing=false;
+		/// <summary>
+		/// Opens only a closed connection and tracks it; an already open one is left to its owner.
+		/// </summary>
+		public DbOpen (IDbConnection connection)
+		{
+			if (connection.State==ConnectionState.Closed)
+			{
+				connection.Open();
+				_connection = connection;
+				_wasOpened=true;
+			}
+		}
+
+		#region IDisposable Members
+
+		public void Dispose()
+		{
+			if (_disposing) 
+			{
+				return;
+			}
+
+			_disposing=true;
+			if (_wasOpened)
+			{
+				_connection.Close();
+			}
+
+			// Disposes only a connection this object opened itself.
+			if (_connection!=null)
+			{
+				_connection.Dispose();
+			}
+		}
+
+		#endregion
+	}
+}
