@@ -35,12 +35,6 @@ namespace dradelor.Database
 			{
 				_connection.Close();
 			}
-
-			// Disposes only a connection this object opened itself.
-			if (_connection!=null)
-			{
-				_connection.Dispose();
-			}
 		}
 
 		#endregion

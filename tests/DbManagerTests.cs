@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
 using System.Reflection;
@@ -101,6 +102,32 @@ namespace dradelor.Database.Tests
 			manager.Configure(true);
 			Assert.NotSame(loaded, config.GetValue(null));
 			Assert.NotNull(manager["main"]);
+		}
+
+		[Fact]
+		public void DbOpenOpensForTheBlockAndLeavesTheConnection()
+		{
+			IDbConnection main = Fresh()["main"];
+			bool disposed = false;
+			((Component)main).Disposed += (sender, e) => disposed = true;
+			for (int i = 0; i < 2; i++)
+			{
+				using (new DbOpen(main))
+				{
+					Assert.Equal(ConnectionState.Open, main.State);
+					IDbCommand command = main.CreateCommand();
+					command.CommandText = "select 40+2";
+					Assert.Equal(42L, command.ExecuteScalar());
+				}
+				Assert.Equal(ConnectionState.Closed, main.State);
+			}
+			Assert.False(disposed);
+			main.Open();
+			using (new DbOpen(main))
+			{
+			}
+			Assert.Equal(ConnectionState.Open, main.State);
+			main.Close();
 		}
 	}
 }
