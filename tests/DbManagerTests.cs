@@ -55,7 +55,7 @@ namespace dradelor.Database.Tests
 			SqlConnection given = new SqlConnection();
 			manager["given"] = given;
 			Assert.Same(given, manager["given"]);
-			IDbConnection main = manager["main"];
+			Assert.NotNull(manager["main"]);
 			ArrayList names = new ArrayList();
 			foreach (DictionaryEntry entry in manager)
 			{
