@@ -100,7 +100,7 @@ namespace dradelor.Database
 					}
 				}
 				
-				IDbConnection conn = (IDbConnection)connections[name];
+				IDbConnection conn = (name==null)?null:(IDbConnection)connections[name];
 
 				// Unknown names yield null rather than an exception.
 				if (conn==null)

@@ -46,6 +46,17 @@ namespace dradelor.Database.Tests
 			second.IsDefault = true;
 			second.ConnectionType = typeof(SqlConnection);
 			Assert.Throws<DbManagerException>(() => manager.CreateConnection(second));
+			FieldInfo config = typeof(DbManager).GetField("_config", BindingFlags.NonPublic | BindingFlags.Static);
+			ArrayList withoutDefault = new ArrayList();
+			foreach (ConnectionInfo info in (ArrayList)config.GetValue(null))
+			{
+				ConnectionInfo copy = info;
+				copy.IsDefault = false;
+				withoutDefault.Add(copy);
+			}
+			config.SetValue(null, withoutDefault);
+			Assert.Null(Fresh()[null]);
+			manager.Configure(true);
 		}
 
 		[Fact]
