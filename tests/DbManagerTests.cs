@@ -11,6 +11,8 @@ namespace dradelor.Database.Tests
 {
 	public class DbManagerTests
 	{
+		static readonly FieldInfo config = typeof(DbManager).GetField("_config", BindingFlags.NonPublic | BindingFlags.Static);
+
 		static DbManager Fresh()
 		{
 			DbManager manager = new DbManager();
@@ -46,7 +48,6 @@ namespace dradelor.Database.Tests
 			second.IsDefault = true;
 			second.ConnectionType = typeof(SqlConnection);
 			Assert.Throws<DbManagerException>(() => manager.CreateConnection(second));
-			FieldInfo config = typeof(DbManager).GetField("_config", BindingFlags.NonPublic | BindingFlags.Static);
 			ArrayList withoutDefault = new ArrayList();
 			foreach (ConnectionInfo info in (ArrayList)config.GetValue(null))
 			{
@@ -105,7 +106,6 @@ namespace dradelor.Database.Tests
 		[Fact]
 		public void ConfigureReloadsOnlyWhenForced()
 		{
-			FieldInfo config = typeof(DbManager).GetField("_config", BindingFlags.NonPublic | BindingFlags.Static);
 			DbManager manager = Fresh();
 			object loaded = config.GetValue(null);
 			manager.Configure(false);
