@@ -34,14 +34,14 @@ namespace dradelor.Database
 						cInfo.IsDefault=false;
 					}
 
-					string tps = ((XmlElement)conn).GetAttribute("connectionType");
+					string typeName = ((XmlElement)conn).GetAttribute("connectionType");
 					
 					// An empty or absent connectionType falls back to SqlConnection.
-					if (tps!="")
+					if (typeName!="")
 					{
 						// Type.GetType returns null for an unknown name, which fails later at
 						// creation.
-						cInfo.ConnectionType = Type.GetType(tps);
+						cInfo.ConnectionType = Type.GetType(typeName);
 					}
 					else
 					{
