@@ -7,7 +7,7 @@ namespace dradelor.Database
 	{
 		IDbConnection _connection;
 		private bool _wasOpened=false;
-		private bool _disposing=false;
+		private bool _disposed=false;
 		/// <summary>
 		/// Opens only a closed connection and tracks it; an already open one is left to its owner.
 		/// </summary>
@@ -25,12 +25,12 @@ namespace dradelor.Database
 
 		public void Dispose()
 		{
-			if (_disposing) 
+			if (_disposed) 
 			{
 				return;
 			}
 
-			_disposing=true;
+			_disposed=true;
 			if (_wasOpened)
 			{
 				_connection.Close();
