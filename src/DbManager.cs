@@ -155,7 +155,7 @@ namespace dradelor.Database
 
 		public IEnumerator GetEnumerator()
 		{
-			return ((IEnumerable)connections).GetEnumerator();
+			return connections.GetEnumerator();
 		}
 
 		#endregion
